@@ -207,7 +207,7 @@ public class UIManager : Manageable<UIManager> {
 		public int Size = 12;
 		
 		[XmlAttribute("color")]
-		public string color = "00000000";
+		public string color = "000000FF";
 		
 		[XmlAttribute("width")]
 		public int width;

@@ -90,6 +90,8 @@ public class UIManagerTests {
 		Assert.Null(Get<UISprite>("Title"));
 		UILabel chat = Get<UILabel>("ChatText");
 		Assert.Equal((UIWidget.Pivot.Bottom, UILabel.Overflow.ClampContent), (chat.pivot, chat.overflowMethod));
+		// A label with no color attribute is drawn opaque.
+		Assert.Equal(1f, chat.alpha);
 		Assert.Same(chat, Get<UITextList>("ChatText").textLabel);
 		Assert.Null(Get<UITextList>("TitleText"));
 		
