@@ -607,16 +607,14 @@ public class UIManager : Manageable<UIManager> {
 	}
 	
 	private static Texture2D LoadImage(string resource) {
-		string _resouce = resource;
-		
 		// Images are looked up under Resources/Images/<theme>/, so the theme must be set before
 		// LoadUI runs.
-		Texture2D tex = Resources.Load("Images/" + Instance.theme + "/" + _resouce) as Texture2D;
+		Texture2D tex = Resources.Load("Images/" + Instance.theme + "/" + resource) as Texture2D;
 		
 		if (tex != null) {
 			// The texture is renamed to the resource path so the atlas sprite name equals the
 			// image value the layout uses as spriteName.
-			tex.name = _resouce;
+			tex.name = resource;
 		} 
 		
 		return tex;
