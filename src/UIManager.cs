@@ -778,54 +778,54 @@ public class UIManager : Manageable<UIManager> {
 		}
 		
 		if (item.Type == "toggle") {
-			GameObject _obj = new GameObject(item.Name + "_on");
-			_obj.layer = 5;
-			_obj.transform.parent = panel.gameObject.transform;
-			_obj.AddComponent<UISprite>();
+			GameObject onObject = new GameObject(item.Name + "_on");
+			onObject.layer = 5;
+			onObject.transform.parent = panel.gameObject.transform;
+			onObject.AddComponent<UISprite>();
 			
 			if (item.Atlas != string.Empty)
-				_obj.GetComponent<UISprite>().atlas = Resources.Load("Images/" + UIManager.Instance.theme + "/Atlas/" + item.Atlas, typeof(UIAtlas)) as UIAtlas;
+				onObject.GetComponent<UISprite>().atlas = Resources.Load("Images/" + UIManager.Instance.theme + "/Atlas/" + item.Atlas, typeof(UIAtlas)) as UIAtlas;
 			else
-				_obj.GetComponent<UISprite>().atlas = atlas;
+				onObject.GetComponent<UISprite>().atlas = atlas;
 			
-			_obj.GetComponent<UISprite>().spriteName = item.toggle_image;
-			_obj.GetComponent<UISprite>().depth = item.Depth;
-			_obj.GetComponent<UISprite>().color = Color.white;
-			_obj.GetComponent<UISprite>().MakePixelPerfect();
-			_obj.transform.localPosition = new Vector2(item.x, item.y);
+			onObject.GetComponent<UISprite>().spriteName = item.toggle_image;
+			onObject.GetComponent<UISprite>().depth = item.Depth;
+			onObject.GetComponent<UISprite>().color = Color.white;
+			onObject.GetComponent<UISprite>().MakePixelPerfect();
+			onObject.transform.localPosition = new Vector2(item.x, item.y);
 			// The "on" image is kept nearly invisible rather than hidden, so the object stays
 			// active.
-			_obj.GetComponent<UISprite>().alpha = 0.001f;
+			onObject.GetComponent<UISprite>().alpha = 0.001f;
 			obj.AddComponent<UIToggleItem>();
 			NGUITools.AddWidgetCollider(obj);
 			obj.GetComponent<BoxCollider>().isTrigger = false;
-			uiObjects.Add(_obj);
+			uiObjects.Add(onObject);
 		}
 		
 		if (item.Type == "checkbox") {
 			// All checkbox marks share the name "Checkbox", so name lookups find only the first.
-			GameObject _obj = new GameObject("Checkbox");
-			_obj.layer = 5;
-			_obj.transform.parent = panel.gameObject.transform;
-			_obj.AddComponent<UISprite>();
+			GameObject markObject = new GameObject("Checkbox");
+			markObject.layer = 5;
+			markObject.transform.parent = panel.gameObject.transform;
+			markObject.AddComponent<UISprite>();
 			
 			if (item.Atlas != string.Empty)
-				_obj.GetComponent<UISprite>().atlas = Resources.Load("Images/" + UIManager.Instance.theme + "/Atlas/" + item.Atlas, typeof(UIAtlas)) as UIAtlas;
+				markObject.GetComponent<UISprite>().atlas = Resources.Load("Images/" + UIManager.Instance.theme + "/Atlas/" + item.Atlas, typeof(UIAtlas)) as UIAtlas;
 			else
-				_obj.GetComponent<UISprite>().atlas = atlas;
+				markObject.GetComponent<UISprite>().atlas = atlas;
 			
-			_obj.GetComponent<UISprite>().spriteName = item.toggle_image;
-			_obj.GetComponent<UISprite>().depth = item.Depth;
-			_obj.GetComponent<UISprite>().color = Color.white;
-			_obj.GetComponent<UISprite>().MakePixelPerfect();
-			_obj.transform.parent = obj.transform;
-			_obj.transform.localPosition = new Vector2(0f, 0f);
+			markObject.GetComponent<UISprite>().spriteName = item.toggle_image;
+			markObject.GetComponent<UISprite>().depth = item.Depth;
+			markObject.GetComponent<UISprite>().color = Color.white;
+			markObject.GetComponent<UISprite>().MakePixelPerfect();
+			markObject.transform.parent = obj.transform;
+			markObject.transform.localPosition = new Vector2(0f, 0f);
 			obj.AddComponent<UIToggle>();
-			obj.GetComponent<UIToggle>().activeSprite = _obj.GetComponent<UISprite>();
+			obj.GetComponent<UIToggle>().activeSprite = markObject.GetComponent<UISprite>();
 			obj.GetComponent<UIToggle>().group = item.Group;
 			NGUITools.AddWidgetCollider(obj);
 			obj.GetComponent<BoxCollider>().isTrigger = false;
-			uiObjects.Add(_obj);
+			uiObjects.Add(markObject);
 		}
 		
 		if (item.Type == "animation") {
@@ -840,120 +840,120 @@ public class UIManager : Manageable<UIManager> {
 		}
 		
 		if (item.Type == "progress") {
-			GameObject _obj = new GameObject(item.Name + "_fill");
-			_obj.layer = 5;
+			GameObject fillObject = new GameObject(item.Name + "_fill");
+			fillObject.layer = 5;
 			// Fill and thumb sprites are siblings of the bar, not its children, and share its
 			// position.
-			_obj.transform.parent = obj.transform.parent;
-			_obj.AddComponent<UISprite>();
+			fillObject.transform.parent = obj.transform.parent;
+			fillObject.AddComponent<UISprite>();
 			
 			if (item.Atlas != string.Empty)
-				_obj.GetComponent<UISprite>().atlas = Resources.Load("Images/" + UIManager.Instance.theme + "/Atlas/" + item.Atlas, typeof(UIAtlas)) as UIAtlas;
+				fillObject.GetComponent<UISprite>().atlas = Resources.Load("Images/" + UIManager.Instance.theme + "/Atlas/" + item.Atlas, typeof(UIAtlas)) as UIAtlas;
 			else
-				_obj.GetComponent<UISprite>().atlas = atlas;
+				fillObject.GetComponent<UISprite>().atlas = atlas;
 		
-			_obj.GetComponent<UISprite>().spriteName = item.hover_image;
+			fillObject.GetComponent<UISprite>().spriteName = item.hover_image;
 			// Fill draws one depth above the background and the thumb two above, keeping the thumb
 			// on top.
-			_obj.GetComponent<UISprite>().depth = item.Depth + 1;
-			_obj.GetComponent<UISprite>().type = UIBasicSprite.Type.Filled;
-			_obj.GetComponent<UISprite>().color = Color.white;
-			_obj.GetComponent<UISprite>().MakePixelPerfect();
-			_obj.transform.localPosition = new Vector2(item.x, item.y);
+			fillObject.GetComponent<UISprite>().depth = item.Depth + 1;
+			fillObject.GetComponent<UISprite>().type = UIBasicSprite.Type.Filled;
+			fillObject.GetComponent<UISprite>().color = Color.white;
+			fillObject.GetComponent<UISprite>().MakePixelPerfect();
+			fillObject.transform.localPosition = new Vector2(item.x, item.y);
 			obj.AddComponent<UIProgressBar>();
-			obj.GetComponent<UIProgressBar>().foregroundWidget = _obj.GetComponent<UISprite>();
+			obj.GetComponent<UIProgressBar>().foregroundWidget = fillObject.GetComponent<UISprite>();
 			obj.GetComponent<UIProgressBar>().backgroundWidget = obj.GetComponent<UISprite>();
 			
 			// The thumb is optional for a progress bar: it is built only when press_image is
 			// given.
 			if (item.press_image != null) {
-				GameObject __obj = new GameObject(item.Name + "_thumb");
-				__obj.layer = 5;
-				__obj.transform.parent = obj.transform.parent;
-				__obj.AddComponent<UISprite>();
+				GameObject thumbObject = new GameObject(item.Name + "_thumb");
+				thumbObject.layer = 5;
+				thumbObject.transform.parent = obj.transform.parent;
+				thumbObject.AddComponent<UISprite>();
 			
 				if (item.Atlas != string.Empty)
-					__obj.GetComponent<UISprite>().atlas = Resources.Load("Images/" + UIManager.Instance.theme + "/Atlas/" + item.Atlas, typeof(UIAtlas)) as UIAtlas;
+					thumbObject.GetComponent<UISprite>().atlas = Resources.Load("Images/" + UIManager.Instance.theme + "/Atlas/" + item.Atlas, typeof(UIAtlas)) as UIAtlas;
 				else
-					__obj.GetComponent<UISprite>().atlas = atlas;
+					thumbObject.GetComponent<UISprite>().atlas = atlas;
 			
-				__obj.GetComponent<UISprite>().spriteName = item.press_image;
-				__obj.GetComponent<UISprite>().depth = item.Depth + 2;
-				__obj.GetComponent<UISprite>().color = Color.white;
-				__obj.GetComponent<UISprite>().MakePixelPerfect();
-				__obj.transform.localPosition = new Vector2(item.x, item.y);
-				NGUITools.AddWidgetCollider(__obj);
-				__obj.GetComponent<BoxCollider>().isTrigger = false;
-				obj.GetComponent<UIProgressBar>().thumb = __obj.transform;
-				uiObjects.Add(__obj);
+				thumbObject.GetComponent<UISprite>().spriteName = item.press_image;
+				thumbObject.GetComponent<UISprite>().depth = item.Depth + 2;
+				thumbObject.GetComponent<UISprite>().color = Color.white;
+				thumbObject.GetComponent<UISprite>().MakePixelPerfect();
+				thumbObject.transform.localPosition = new Vector2(item.x, item.y);
+				NGUITools.AddWidgetCollider(thumbObject);
+				thumbObject.GetComponent<BoxCollider>().isTrigger = false;
+				obj.GetComponent<UIProgressBar>().thumb = thumbObject.transform;
+				uiObjects.Add(thumbObject);
 			}
 		
 			if (item.direction == "LeftToRight") {
 				obj.GetComponent<UIProgressBar>().fillDirection = UIProgressBar.FillDirection.LeftToRight;
-				_obj.GetComponent<UISprite>().fillDirection = UIBasicSprite.FillDirection.Horizontal;
+				fillObject.GetComponent<UISprite>().fillDirection = UIBasicSprite.FillDirection.Horizontal;
 			}
 		
 			if (item.direction == "RightToLeft") {
 				obj.GetComponent<UIProgressBar>().fillDirection = UIProgressBar.FillDirection.RightToLeft;
-				_obj.GetComponent<UISprite>().fillDirection = UIBasicSprite.FillDirection.Horizontal;
+				fillObject.GetComponent<UISprite>().fillDirection = UIBasicSprite.FillDirection.Horizontal;
 			}
 		
 			if (item.direction == "TopToBottom") {
 				obj.GetComponent<UIProgressBar>().fillDirection = UIProgressBar.FillDirection.TopToBottom;
-				_obj.GetComponent<UISprite>().fillDirection = UIBasicSprite.FillDirection.Vertical;
+				fillObject.GetComponent<UISprite>().fillDirection = UIBasicSprite.FillDirection.Vertical;
 			}
 		
 			if (item.direction == "BottomToTop") {
 				obj.GetComponent<UIProgressBar>().fillDirection = UIProgressBar.FillDirection.BottomToTop;
-				_obj.GetComponent<UISprite>().fillDirection = UIBasicSprite.FillDirection.Vertical;
+				fillObject.GetComponent<UISprite>().fillDirection = UIBasicSprite.FillDirection.Vertical;
 			}
 			
-			uiObjects.Add(_obj);
+			uiObjects.Add(fillObject);
 		}
 		
 		if (item.Type == "slider") {
 			obj.AddComponent<UISlider>();
 			
 			if (item.hover_image != null) {
-				GameObject _obj = new GameObject(item.Name + "_fill");
-				_obj.layer = 5;
-				_obj.transform.parent = obj.transform.parent;
-				_obj.AddComponent<UISprite>();
+				GameObject fillObject = new GameObject(item.Name + "_fill");
+				fillObject.layer = 5;
+				fillObject.transform.parent = obj.transform.parent;
+				fillObject.AddComponent<UISprite>();
 				
 				if (item.Atlas != string.Empty)
-					_obj.GetComponent<UISprite>().atlas = Resources.Load("Images/" + UIManager.Instance.theme + "/Atlas/" + item.Atlas, typeof(UIAtlas)) as UIAtlas;
+					fillObject.GetComponent<UISprite>().atlas = Resources.Load("Images/" + UIManager.Instance.theme + "/Atlas/" + item.Atlas, typeof(UIAtlas)) as UIAtlas;
 				else
-					_obj.GetComponent<UISprite>().atlas = atlas;
+					fillObject.GetComponent<UISprite>().atlas = atlas;
 
-				_obj.GetComponent<UISprite>().spriteName = item.hover_image;
-				_obj.GetComponent<UISprite>().depth = item.Depth + 1;
-				_obj.GetComponent<UISprite>().color = Color.white;
-				_obj.GetComponent<UISprite>().MakePixelPerfect();
-				_obj.transform.localPosition = new Vector2(item.x, item.y);
-				obj.GetComponent<UISlider>().foregroundWidget = _obj.GetComponent<UISprite>();
-				uiObjects.Add(_obj);
+				fillObject.GetComponent<UISprite>().spriteName = item.hover_image;
+				fillObject.GetComponent<UISprite>().depth = item.Depth + 1;
+				fillObject.GetComponent<UISprite>().color = Color.white;
+				fillObject.GetComponent<UISprite>().MakePixelPerfect();
+				fillObject.transform.localPosition = new Vector2(item.x, item.y);
+				obj.GetComponent<UISlider>().foregroundWidget = fillObject.GetComponent<UISprite>();
+				uiObjects.Add(fillObject);
 			}
 			
-			GameObject __obj = new GameObject(item.Name + "_thumb");
-			__obj.layer = 5;
-			__obj.transform.parent = obj.transform.parent;
-			__obj.AddComponent<UISprite>();
+			GameObject thumbObject = new GameObject(item.Name + "_thumb");
+			thumbObject.layer = 5;
+			thumbObject.transform.parent = obj.transform.parent;
+			thumbObject.AddComponent<UISprite>();
 			
 			if (item.Atlas != string.Empty)
-				__obj.GetComponent<UISprite>().atlas = Resources.Load("Images/" + UIManager.Instance.theme + "/Atlas/" + item.Atlas, typeof(UIAtlas)) as UIAtlas;
+				thumbObject.GetComponent<UISprite>().atlas = Resources.Load("Images/" + UIManager.Instance.theme + "/Atlas/" + item.Atlas, typeof(UIAtlas)) as UIAtlas;
 			else
-				__obj.GetComponent<UISprite>().atlas = atlas;
+				thumbObject.GetComponent<UISprite>().atlas = atlas;
 			
-			__obj.GetComponent<UISprite>().spriteName = item.press_image;
-			__obj.GetComponent<UISprite>().depth = item.Depth + 2;
-			__obj.GetComponent<UISprite>().color = Color.white;
-			__obj.GetComponent<UISprite>().MakePixelPerfect();
-			__obj.transform.localPosition = new Vector2(item.x, item.y);
-			NGUITools.AddWidgetCollider(__obj);
-			__obj.GetComponent<BoxCollider>().isTrigger = false;
-			uiObjects.Add(__obj);
+			thumbObject.GetComponent<UISprite>().spriteName = item.press_image;
+			thumbObject.GetComponent<UISprite>().depth = item.Depth + 2;
+			thumbObject.GetComponent<UISprite>().color = Color.white;
+			thumbObject.GetComponent<UISprite>().MakePixelPerfect();
+			thumbObject.transform.localPosition = new Vector2(item.x, item.y);
+			NGUITools.AddWidgetCollider(thumbObject);
+			thumbObject.GetComponent<BoxCollider>().isTrigger = false;
+			uiObjects.Add(thumbObject);
 			obj.GetComponent<UISlider>().backgroundWidget = obj.GetComponent<UISprite>();
-			obj.GetComponent<UISlider>().thumb = __obj.transform;
+			obj.GetComponent<UISlider>().thumb = thumbObject.transform;
 			
 			if (item.direction == "LeftToRight")
 				obj.GetComponent<UISlider>().fillDirection = UIProgressBar.FillDirection.LeftToRight;
